@@ -448,7 +448,7 @@ public class OnnxOpenCvEigen
         OpenCvSharp.Mat blankimage;
         if (nombreCanaux == 3)
             blankimage = new OpenCvSharp.Mat(targetH, targetW, OpenCvSharp.MatType.CV_8UC3, blankColor);
-        else blankimage = new OpenCvSharp.Mat(targetH, targetW, OpenCvSharp.MatType.CV_8UC1, blankColor[0]);
+        else blankimage = new OpenCvSharp.Mat(targetH, targetW, OpenCvSharp.MatType.CV_8UC1, new OpenCvSharp.Scalar(blankColor[0]));
 
 
         // Calcul du décalage pour centrer l'image redimensionnée
