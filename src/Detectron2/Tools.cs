@@ -156,8 +156,8 @@ public class OnnxOpenCvEigen
             }
             else
             {
-                double yIntersect = line.GetPointFromX(p1.X).Y;
-                if (yIntersect >= Math.Min(p1.Y, p2.Y) && yIntersect <= Math.Max(p1.Y, p2.Y))
+                double yIntersect = new Line(p1, p2).GetPointFromX(line.OriginOrdinate).Y;
+                if (line.OriginOrdinate >= Math.Min(p1.X, p2.X) && line.OriginOrdinate <= Math.Max(p1.X, p2.X))
                 {
                     return new OpenCvSharp.Point((int)(line.OriginOrdinate), (int)(yIntersect));
                 }
