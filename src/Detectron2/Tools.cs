@@ -482,7 +482,7 @@ public class OnnxOpenCvEigen
 
         OpenCvSharp.Mat imgUnpad = new OpenCvSharp.Mat();
         if (nombreCanaux == 1)
-            imgUnpad = ResizeBinaryMask(croppedMask, new OpenCvSharp.Size(originalShape.Width, originalShape.Height), nombreCanaux);
+            imgUnpad = ResizeBinaryMask(croppedMask, new OpenCvSharp.Size(originalShape.Width, originalShape.Height), nombre_canaux: nombreCanaux);
         else
             OpenCvSharp.Cv2.Resize(croppedMask, imgUnpad, new OpenCvSharp.Size(originalShape.Width, originalShape.Height), interpolation: OpenCvSharp.InterpolationFlags.Linear);
 
