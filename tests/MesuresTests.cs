@@ -15,11 +15,12 @@ public class MesuresTests
     [InlineData(new[] { 20, 20, 80, 60, 120, 120, 60, 80 }, 141.4, 28.3)] // penché
     public void LongueurLargeur_PointsLesPlusEloignes(int[] xy, double longueur, double largeur)
     {
-        var (l, w) = OnnxOpenCvEigen.GetLongueurLargeur(Contour(xy));
+        var contour = Contour(xy);
+        var (l, w) = OnnxOpenCvEigen.GetLongueurLargeur(contour);
 
         Assert.InRange(l.Length(), longueur - 1.5, longueur + 1.5);
         Assert.InRange(w.Length(), largeur - 1.5, largeur + 1.5);
-        Assert.InRange(w.GetCentre().DistanceTo(OnnxOpenCvEigen.getCentreContour(Contour(xy))), 0, 1.5); // par le centre
+        Assert.InRange(w.GetCentre().DistanceTo(OnnxOpenCvEigen.getCentreContour(contour)), 0, 1.5); // par le centre
     }
 
     [Fact]
