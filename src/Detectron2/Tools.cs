@@ -22,17 +22,6 @@ public class OnnxOpenCvEigen
 
     public static OpenCvSharp.Point[] GetSquelette(OpenCvSharp.Mat mask, OpenCvSharp.Point[] contour)
     {
-        double sumX = 0, sumY = 0;
-        int nbpt = contour.Length;
-        for (int i = 0; i < nbpt; i++)
-        {
-            sumX += contour[i].X;
-            sumY += contour[i].Y;
-        }
-        sumX /= nbpt;
-        sumY /= nbpt;
-        OpenCvSharp.Point2d ptg = new OpenCvSharp.Point2d(sumX, sumY);
-
         OpenCvSharp.Rect bb = OpenCvSharp.Cv2.BoundingRect(contour);
 
         int x0 = bb.X;
@@ -598,8 +587,6 @@ public class OnnxOpenCvEigen
 
         int ix = (int)Math.Floor(xmin);
         int iy = (int)Math.Floor(ymin);
-        int ix2 = (int)Math.Ceiling(xmax);
-        int iy2 = (int)Math.Ceiling(ymax);
 
         PasteImageClipped(fullMask, resizedMask, ix, iy);
 
