@@ -160,7 +160,7 @@ public class OnnxOpenCvEigen
                 double yIntersect = line.GetPointFromX(p1.X).Y;
                 if (yIntersect >= Math.Min(p1.Y, p2.Y) && yIntersect <= Math.Max(p1.Y, p2.Y))
                 {
-                    return new OpenCvSharp.Point((int)(p1.X), (int)(yIntersect));
+                    return new OpenCvSharp.Point(p1.X, (int)(yIntersect));
                 }
                 return null;
             }
@@ -182,7 +182,7 @@ public class OnnxOpenCvEigen
                     double AbscisseBorne2 = Math.Max(p1.X, p2.X);
                     if(AbscisseBorne1 <= line.GetPointFromX(AbscisseBorne1).X && AbscisseBorne2 >= line.GetPointFromX(AbscisseBorne2).X)
                     {
-                        return new OpenCvSharp.Point(line.GetPointFromX(AbscisseBorne1).X, line.GetPointFromX(AbscisseBorne1).Y);
+                        return line.GetPointFromX(AbscisseBorne1);
                     }
                 }
                 return null;
@@ -247,10 +247,8 @@ public class OnnxOpenCvEigen
     public static (Segment, Segment) GetLongueurLargeur(OpenCvSharp.Point[] contourLePlusLong)
     {
         // Calcul points intérieurs entre p1 et p2
-        OpenCvSharp.Point p1 = new OpenCvSharp.Point(), p2 = new OpenCvSharp.Point();
-
         // Extraction des deux points les plus éloignés
-        (p1, p2) = GetFarthestPoints(contourLePlusLong);
+        (OpenCvSharp.Point p1, OpenCvSharp.Point p2) = GetFarthestPoints(contourLePlusLong);
 
         Segment longueur = new Segment(p1, p2);
 
@@ -262,8 +260,7 @@ public class OnnxOpenCvEigen
         OpenCvSharp.Point[] centerToContourPoints = GetLineContourIntersections(new Line(centre, refLong.GetAngle() + (Math.PI / 2)), contourLePlusLong);
 
         // Extraction des deux points les plus éloignés de cet ensemble, qui sont forcément sur le bord du contour (par construction)
-        OpenCvSharp.Point bp1 = new OpenCvSharp.Point(), bp2 = new OpenCvSharp.Point();
-        (bp1, bp2) = GetFarthestPoints(centerToContourPoints);
+        (OpenCvSharp.Point bp1, OpenCvSharp.Point bp2) = GetFarthestPoints(centerToContourPoints);
 
         Segment largeur = new Segment(bp1, bp2);
 
@@ -471,9 +468,9 @@ public class OnnxOpenCvEigen
 
         OpenCvSharp.Mat imgUnpad = new OpenCvSharp.Mat();
         if (nombreCanaux == 1)
-            imgUnpad = ResizeBinaryMask(croppedMask, new OpenCvSharp.Size(originalShape.Width, originalShape.Height), nombre_canaux: nombreCanaux);
+            imgUnpad = ResizeBinaryMask(croppedMask, originalShape, nombre_canaux: nombreCanaux);
         else
-            OpenCvSharp.Cv2.Resize(croppedMask, imgUnpad, new OpenCvSharp.Size(originalShape.Width, originalShape.Height), interpolation: OpenCvSharp.InterpolationFlags.Linear);
+            OpenCvSharp.Cv2.Resize(croppedMask, imgUnpad, originalShape, interpolation: OpenCvSharp.InterpolationFlags.Linear);
 
        
         // Optionnel : si le masque est encore en float, le binariser pour affichage
@@ -517,7 +514,7 @@ public class OnnxOpenCvEigen
 
     public static void ImWriteFloat(string FileName, OpenCvSharp.Mat img)
     {
-        OpenCvSharp.Mat img2 = img.Clone();
+        OpenCvSharp.Mat img2 = new OpenCvSharp.Mat();
         if (img.Depth() == OpenCvSharp.MatType.CV_32FC1)
         {
             img.ConvertTo(img2, OpenCvSharp.MatType.CV_8UC1, 255);
